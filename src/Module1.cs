@@ -1,9 +1,18 @@
+using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
 class Module1
 {
+    public static int n;
+
+    [STAThread]
+    static unsafe int Main()
+    {
+        return WinMain(null, null, null, 1);
+    }
+
     /// <summary>
     /// Every import binds to NMCLIB04.dll. The Unicode charset only affects string parameters, and
     /// none are declared here, so these arguments pass through unchanged.
@@ -55,7 +64,10 @@ class Module1
     {
         // Windows Forms needs a single-threaded apartment, so this must be set before
         // Application.Run creates the form.
-        Thread.CurrentThread.ApartmentState = ApartmentState.STA;
+        if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)
+        {
+            Thread.CurrentThread.ApartmentState = ApartmentState.STA;
+        }
         // Blocks until the form closes, and the return is always zero.
         Application.Run(new PICSTEPVCExample.Form1());
         int ret = 0;

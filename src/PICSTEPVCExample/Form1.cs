@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Text;
 using System.Windows.Forms;
 
 namespace PICSTEPVCExample
@@ -100,6 +101,27 @@ namespace PICSTEPVCExample
             ResumeLayout(false);
         }
 
+        private unsafe void InitButton_Click(object sender, EventArgs e)
+        {
+            fixed (byte* port = Encoding.ASCII.GetBytes("COM1:\0"))
+            {
+                Module1.n = Module1.NmcInit((sbyte*)port, 19200);
+            }
+            if (Module1.n == 0)
+            {
+                MsgBox("No modules found on the network.");
+            }
+            else if (Module1.NmcGetModType(1) != 3)
+            {
+                MsgBox("Module 1 is not a stepper module.");
+            }
+            else
+            {
+                ParamButton.Enabled = true;
+                ParamButton.Focus();
+            }
+        }
+
         /// <summary>
         /// Each step's button enables and focuses the next one, so the steps run in the order
         /// shown.
@@ -134,7 +156,22 @@ namespace PICSTEPVCExample
                 Module1.NmcNoOp(1);
                 stat = Module1.NmcGetStat(1);
             } while ((stat & 0x01) != 0);
+            ReadButton.Enabled = true;
             ReadButton.Focus();
+        }
+
+        private void ReadButton_Click(object sender, EventArgs e)
+        {
+            Module1.NmcDefineStatus(1, 0x01);
+            MsgBox("Position = " + Module1.StepGetPos(1));
+        }
+
+        private unsafe void MsgBox(string text)
+        {
+            fixed (byte* msg = Encoding.ASCII.GetBytes(text + "\0"))
+            {
+                Module1.SimpleMsgBox((sbyte*)msg);
+            }
         }
 
         private void ExitButton_Click(object sender, EventArgs e)

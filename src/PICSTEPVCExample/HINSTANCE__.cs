@@ -1,0 +1,6 @@
+namespace PICSTEPVCExample
+{
+    public struct HINSTANCE__
+    {
+    }
+}
