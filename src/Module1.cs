@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 class Module1
 {
-    public static int n;
+    public static int ModuleCount;
 
     [STAThread]
     static unsafe int Main()

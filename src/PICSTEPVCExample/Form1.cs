@@ -105,9 +105,9 @@ namespace PICSTEPVCExample
         {
             fixed (byte* port = Encoding.ASCII.GetBytes("COM1:\0"))
             {
-                Module1.n = Module1.NmcInit((sbyte*)port, 19200);
+                Module1.ModuleCount = Module1.NmcInit((sbyte*)port, 19200);
             }
-            if (Module1.n == 0)
+            if (Module1.ModuleCount == 0)
             {
                 MsgBox("No modules found on the network.");
             }
@@ -184,7 +184,7 @@ namespace PICSTEPVCExample
         /// </summary>
         private void Form1_Closing(object sender, CancelEventArgs e)
         {
-            if (Module1.n != 0)
+            if (Module1.ModuleCount != 0)
             {
                 Module1.NmcShutdown();
             }
