@@ -70,7 +70,6 @@ class Module1
         }
         // Blocks until the form closes, and the return is always zero.
         Application.Run(new PICSTEPVCExample.Form1());
-        int ret = 0;
-        return ret;
+        return 0;
     }
 }
