@@ -10,7 +10,7 @@ class Module1
     [STAThread]
     static unsafe int Main()
     {
-        return WinMain(null, null, null, 1);
+        return WinMain(IntPtr.Zero, IntPtr.Zero, null, 1);
     }
 
     /// <summary>
@@ -60,7 +60,7 @@ class Module1
     [DllImport("NMCLIB04.dll", CharSet = CharSet.Unicode)]
     public static extern unsafe int NmcInit(sbyte* portname, uint baudrate);
 
-    public static unsafe int WinMain(PICSTEPVCExample.HINSTANCE__* hInstance, PICSTEPVCExample.HINSTANCE__* hPrevInstance, sbyte* lpCmdLine, int nCmdShow)
+    public static unsafe int WinMain(IntPtr hInstance, IntPtr hPrevInstance, sbyte* lpCmdLine, int nCmdShow)
     {
         // Windows Forms needs a single-threaded apartment, so this must be set before
         // Application.Run creates the form.

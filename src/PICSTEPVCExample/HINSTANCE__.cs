@@ -1,6 +1,0 @@
-namespace PICSTEPVCExample
-{
-    public struct HINSTANCE__
-    {
-    }
-}
